@@ -1063,6 +1063,13 @@ public class PersonajeController : MonoBehaviour
         }
     }
 
+    private void OnTriggerExit2D(Collider2D collision)
+    {
+        // Each room carries a trigger the size of the room, so leaving it means crossing its edge.
+        if (collision.GetComponent<LevelInfo>())
+            LvlLimitManager.NextLevel(CanShoot, collision.gameObject.name);
+    }
+
     void BorderHitboxController()
     {
         //Borde derecho
