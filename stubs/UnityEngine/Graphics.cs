@@ -16,7 +16,6 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => parameters[name] = value;
         public int GetInteger(string name) => (int)GetFloat(name);
         public void SetBool(string name, bool value) => parameters[name] = value ? 1 : 0;
-        public bool GetBool(string name) => GetFloat(name) != 0;
         public void SetFloat(string name, float value) => parameters[name] = value;
         public float GetFloat(string name) => parameters.GetValueOrDefault(name);
 

@@ -207,7 +207,6 @@ namespace UnityEngine
             set => localRotation = new Quaternion(value.z);
         }
 
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
     }
 }
