@@ -170,9 +170,8 @@ namespace UnityEngine
 
         static void Broadcast(string name, params object[] args)
         {
-            foreach (MonoBehaviour Comportamiento in Behaviours())
-                if (Comportamiento.enabled && Comportamiento.gameObject.activeInHierarchy)
-                    Call(Comportamiento, name, args);
+            foreach (GameObject Objeto in objects.ToArray())
+                Send(Objeto, name, args);
         }
 
         static void Send(GameObject gameObject, string name, params object[] args)
