@@ -71,8 +71,9 @@ public static class Escena
 
         GameObject Personaje = Crear("Personaje", Vector2.zero);
         Personaje.tag = "Player";
-        Cuerpo(Personaje, RigidbodyType2D.Dynamic).gravityScale = 3;
-        Personaje.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeRotation;
+        Rigidbody2D rbPersonaje = Cuerpo(Personaje, RigidbodyType2D.Dynamic);
+        rbPersonaje.gravityScale = 3;
+        rbPersonaje.constraints = RigidbodyConstraints2D.FreezeRotation;
         BoxCollider2D CajaPersonaje = Caja(Personaje, 0.31f, 0.57f);
         Personaje.AddComponent<CapsuleCollider2D>().size = new Vector2(0.31f, 0.6f);
 
