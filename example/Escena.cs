@@ -11,9 +11,9 @@ public static class Escena
 
     static readonly Vector2[] Centros =
     {
-        new Vector2(0, 0), new Vector2(18, 0), new Vector2(36, 0), new Vector2(36, 10), new Vector2(36, 20),
-        new Vector2(36, 30), new Vector2(36, 40), new Vector2(54, 40), new Vector2(54, 50), new Vector2(54, 60),
-        new Vector2(54, 70), new Vector2(72, 60), new Vector2(36, 60), new Vector2(18, 60)
+        new Vector2(0, 0), new Vector2(18, 0), new Vector2(36, 0), new Vector2(36, -10), new Vector2(36, -20),
+        new Vector2(36, -30), new Vector2(36, -40), new Vector2(54, -40), new Vector2(54, -50), new Vector2(54, -60),
+        new Vector2(54, -70), new Vector2(72, -60), new Vector2(36, -60), new Vector2(18, -60)
     };
 
     static GameObject Crear(string Nombre, Vector2 Posicion, Transform Padre = null)
@@ -141,15 +141,15 @@ public static class Escena
         LevelInfo Nivel2 = Limites.Niveles[2].GetComponent<LevelInfo>();
         Nivel2.Llaves = new[] { Crear("Llave1", new Vector2(20, -2)), Crear("Llave2", new Vector2(22, -2)) };
         Nivel2.DoorClosed = true;
-        Limites.Niveles[13].GetComponent<LevelInfo>().PlataformasCaibles = new[] { Plataforma("Plataforma13", new Vector2(36, 58), CamaraAnim) };
+        Limites.Niveles[13].GetComponent<LevelInfo>().PlataformasCaibles = new[] { Plataforma("Plataforma13", new Vector2(36, -62), CamaraAnim) };
         Limites.Niveles[14].GetComponent<LevelInfo>().PlataformasCaibles = new[]
         {
-            Plataforma("Plataforma14a", new Vector2(15, 58), CamaraAnim),
-            Plataforma("Plataforma14b", new Vector2(18, 58), CamaraAnim),
-            Plataforma("Plataforma14c", new Vector2(21, 58), CamaraAnim)
+            Plataforma("Plataforma14a", new Vector2(15, -62), CamaraAnim),
+            Plataforma("Plataforma14b", new Vector2(18, -62), CamaraAnim),
+            Plataforma("Plataforma14c", new Vector2(21, -62), CamaraAnim)
         };
 
-        GameObject PlataformaPrueba = Crear("PlataformaPrueba", new Vector2(72, 58));
+        GameObject PlataformaPrueba = Crear("PlataformaPrueba", new Vector2(72, -62));
         Caja(PlataformaPrueba, 2, 0.5f, 8);
         Cuerpo(PlataformaPrueba, RigidbodyType2D.Kinematic);
         PlataformaPrueba.AddComponent<PlataformaCaible_Testing>();

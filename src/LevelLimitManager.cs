@@ -296,7 +296,7 @@ public class LevelLimitManager : MonoBehaviour
         // than half the camera width.
         if (Mathf.Abs(Niveles[ActualLevel].transform.position.x - Personaje.position.x) < 8.3f)          //Para las verticales (La mitad de la cam + un poco) 
         {
-            if (Niveles[ActualLevel].transform.position.y - Personaje.position.y > 0)//si es -, es superior
+            if (Niveles[ActualLevel].transform.position.y - Personaje.position.y < 0)//si es -, es superior
             {
                 RetornoRespuesta = 0;//Arriba
             }
@@ -324,7 +324,7 @@ public class LevelLimitManager : MonoBehaviour
         float ActualLerp = 0f;
         PjScript.RespawnPosition = ActualLvlInf.RespawnPosition;
         // A normal room change teleports and freezes the player; coming out of follow mode only
-        // speeds up the slide.
+        // speeds up the slide and drops a return made while following.
         if (!WasFollowing)
         {
             if (!Returning)
@@ -351,11 +351,11 @@ public class LevelLimitManager : MonoBehaviour
         }
         else
         {
-            AuxLerpSpeed = LerpSpeed;
             // Doubled for the slide out of follow mode; restored from AuxLerpSpeed once the move
             // finishes.
             LerpSpeed *= 2;
             WasFollowing = false;
+            Returning = false;
         }
 
         Vector3 ActualPosition;
@@ -397,8 +397,8 @@ public class LevelLimitManager : MonoBehaviour
     {
         IsFollowing = true;
 
-        // LerpSpeed is overwritten here; StopFollowing's move saves it into AuxLerpSpeed and
-        // restores that value afterwards.
+        // LerpSpeed is overwritten here; Start saved it into AuxLerpSpeed, and StopFollowing's
+        // move restores that value afterwards.
         LerpSpeed = FollowSpeed;
 
         StopMove();

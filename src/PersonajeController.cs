@@ -592,8 +592,9 @@ public class PersonajeController : MonoBehaviour
     {
         TimeSinceLeaveFloor = Time.timeSinceLevelLoad;
         OnGround = false;
-        // ActualGround must be set before this runs; it is only assigned when landing on floor.
-        collision.gameObject.tag = "Untagged";
+        // ActualGround is null until the first landing on floor.
+        if (collision != null)
+            collision.gameObject.tag = "Untagged";
 
         for (int i = 0; i < ExtraColliders.Length; i++)
             ExtraColliders[i].isTrigger = true;
@@ -1126,7 +1127,8 @@ public class PersonajeController : MonoBehaviour
             Bm.Terminar();
 
         animFather.enabled = false;
-        ActualGround.tag = "Untagged";
+        if (ActualGround != null)
+            ActualGround.tag = "Untagged";
 
         for (int i = 0; i < 8; i++)
             yield return null;

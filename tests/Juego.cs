@@ -10,10 +10,10 @@ public abstract class Juego
     protected const string Aterrizar = "frames 10\ntouch Personaje Suelo 0 1";
     protected const string Morir = "\ntouch Personaje Pinchos 0 1\nframes 110";
 
-    /// <summary>From room 1, through each room's exit, up to room 10.</summary>
-    protected const string IrAlNivel10 = "\nexit Personaje Lvl01\nat 27 0\nexit Personaje Lvl02\nat 36 5\nexit Personaje Lvl03"
-        + "\nat 36 15\nexit Personaje Lvl04\nat 36 25\nexit Personaje Lvl05\nat 36 35\nexit Personaje Lvl06"
-        + "\nat 45 40\nexit Personaje Lvl07\nat 54 45\nexit Personaje Lvl08\nat 54 55\nexit Personaje Lvl09\nframes 40";
+    /// <summary>From room 1, through each room's exit, down to room 10.</summary>
+    protected const string IrAlNivel10 = "\nexit Personaje Lvl01\nat 27 0\nexit Personaje Lvl02\nat 36 -5\nexit Personaje Lvl03"
+        + "\nat 36 -15\nexit Personaje Lvl04\nat 36 -25\nexit Personaje Lvl05\nat 36 -35\nexit Personaje Lvl06"
+        + "\nat 45 -40\nexit Personaje Lvl07\nat 54 -45\nexit Personaje Lvl08\nat 54 -55\nexit Personaje Lvl09\nframes 40";
 
     protected Juego() => Escena.Construir();
 

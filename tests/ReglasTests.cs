@@ -40,6 +40,10 @@ public class ReglasTests : Juego
             Correr(Aterrizar + "\nuntouch Personaje Suelo" + Comandos);
             Assert.Equal(Salta, Rb("Personaje").velocity.y > 11);
         }
+
+        Escena.Construir();
+        Correr("frames 10\nhold Z\nframes 1\nrelease Z\nframes 3\ntouch Personaje Suelo 0 1");
+        Assert.True(Rb("Personaje").velocity.y > 11);
     }
 
     [Fact]
@@ -99,20 +103,20 @@ public class ReglasTests : Juego
     public void LasSalidasDelNivel10YLaVueltaAlNivelAnterior()
     {
         Correr(Aterrizar + IrAlNivel10 + "\nat 0 0\nexit Personaje Lvl05\nframes 40");
-        Assert.Equal(new Vector2(54, 60), Camara);
+        Assert.Equal(new Vector2(54, -60), Camara);
 
-        Correr("at 54 66\nexit Personaje Lvl10");
-        Assert.Equal(new Vector2(48, 68), Pj.RespawnPosition);
+        Correr("at 54 -66\nexit Personaje Lvl10");
+        Assert.Equal(new Vector2(48, -72), Pj.RespawnPosition);
 
-        Correr("at 54 76\nexit Personaje Lvl11");
-        Assert.Equal(new Vector2(60, 58), (Vector2)Pj.transform.position);
+        Correr("at 54 -76\nexit Personaje Lvl11");
+        Assert.Equal(new Vector2(60, -62), (Vector2)Pj.transform.position);
 
-        Correr("at 45 60\nexit Personaje Lvl10");
-        Assert.Equal(new Vector2(30, 58), (Vector2)Pj.transform.position);
+        Correr("at 45 -60\nexit Personaje Lvl10");
+        Assert.Equal(new Vector2(30, -62), (Vector2)Pj.transform.position);
 
         Escena.Construir();
-        Correr(IrAlNivel10 + "\nat 63 60\nexit Personaje Lvl10");
-        Assert.Equal(new Vector2(66, 58), Pj.RespawnPosition);
+        Correr(IrAlNivel10 + "\nat 63 -60\nexit Personaje Lvl10");
+        Assert.Equal(new Vector2(66, -62), Pj.RespawnPosition);
     }
 
     [Fact]

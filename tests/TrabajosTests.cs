@@ -107,6 +107,10 @@ public class TrabajosTests : Juego
 
         Correr("frames 36");
         Assert.False(Pj.Muerto);
+
+        Escena.Construir();
+        Correr("frames 5" + Morir);
+        Assert.False(Pj.Muerto);
     }
 
     [Fact]
@@ -158,21 +162,29 @@ public class TrabajosTests : Juego
 
         Correr("send Camara StopFollowing\nframes 320");
         Assert.Equal(Vector2.zero, Camara);
+
+        Escena.Construir();
+        Correr(Aterrizar + IrAlNivel10 + "\nat 54 -66\nexit Personaje Lvl10\nframes 40\nsend Camara InitFollowing\nat 54 -76\nexit Personaje Lvl11"
+            + "\nsend Camara StopFollowing\nframes 320\nat 63 -60\nexit Personaje Lvl10");
+        Assert.Equal(new Vector2(66, -62), (Vector2)Pj.transform.position);
+
+        Correr("frames 11");
+        Assert.True(Vector2.Distance(Camara, new Vector2(72, -60)) < 2);
     }
 
     [Fact]
     public void MorirEnCiertasSalasDeshaceLaSala()
     {
-        Correr(Aterrizar + IrAlNivel10 + "\nat 54 66\nexit Personaje Lvl10\nsend Camara InitFollowing" + Morir);
+        Correr(Aterrizar + IrAlNivel10 + "\nat 54 -66\nexit Personaje Lvl10\nsend Camara InitFollowing" + Morir);
         Assert.False(Objeto("Camara").GetComponent<LevelLimitManager>().IsFollowing);
         Correr("frames 320");
-        Assert.Equal(new Vector2(54, 60), Camara);
+        Assert.Equal(new Vector2(54, -60), Camara);
 
-        Correr("at 45 60\nexit Personaje Lvl10\ntouch Personaje Plataforma13 0 1\nframes 5" + Morir);
+        Correr("at 45 -60\nexit Personaje Lvl10\ntouch Personaje Plataforma13 0 1\nframes 5" + Morir);
         Assert.Equal(RigidbodyType2D.Kinematic, Rb("Plataforma13").bodyType);
         Assert.Equal(Vector2.zero, (Vector2)Objeto("Plataforma13").transform.position);
 
-        Correr("at 27 60\nexit Personaje Lvl13\ntouch Personaje Plataforma14c 0 1\nframes 5" + Morir);
+        Correr("at 27 -60\nexit Personaje Lvl13\ntouch Personaje Plataforma14c 0 1\nframes 5" + Morir);
         Assert.Equal(RigidbodyType2D.Kinematic, Rb("Plataforma14c").bodyType);
         Assert.True(Objeto("Plataforma14c").GetComponent<Animator>().enabled);
     }
@@ -183,7 +195,7 @@ public class TrabajosTests : Juego
         Correr("frames 5\ntouch Personaje Plataforma13 0 1\nframes 5");
         Assert.Equal(RigidbodyType2D.Dynamic, Rb("Plataforma13").bodyType);
         Assert.False(Objeto("Plataforma13").GetComponent<Animator>().enabled);
-        Assert.True(Objeto("Plataforma13").transform.position.y < 58);
+        Assert.True(Objeto("Plataforma13").transform.position.y < -62);
 
         Correr("touch Plataforma13 Suelo 0 1");
         Assert.Equal(RigidbodyType2D.Kinematic, Rb("Plataforma13").bodyType);
@@ -199,7 +211,7 @@ public class TrabajosTests : Juego
     {
         Correr("touch PlataformaPrueba Suelo 0 -1\nframes 5");
         Assert.Equal(RigidbodyType2D.Dynamic, Rb("PlataformaPrueba").bodyType);
-        Assert.True(Objeto("PlataformaPrueba").transform.position.y < 58);
+        Assert.True(Objeto("PlataformaPrueba").transform.position.y < -62);
     }
 
     [Fact]
