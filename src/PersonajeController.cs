@@ -3,8 +3,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-#pragma warning disable CS0109
-
 public class PersonajeController : MonoBehaviour
 {
 
@@ -544,8 +542,7 @@ public class PersonajeController : MonoBehaviour
 
         if (animState.IsName("GroundCompression"))
         {
-            float NormalizedTime = animState.normalizedTime;
-            animFather.Play("IdleDuplicate", 0, NormalizedTime);
+            animFather.Play("IdleDuplicate", 0, animState.normalizedTime);
         }
     }
 
@@ -567,8 +564,7 @@ public class PersonajeController : MonoBehaviour
 
         if(animState.IsName("IdleBouncing"))
         {
-            float NormalizedTime = animState.normalizedTime;
-            animFather.Play("IdleDuplicate", 0, NormalizedTime);
+            animFather.Play("IdleDuplicate", 0, animState.normalizedTime);
         }
         else if(animState.IsTag("Fire") && animState.normalizedTime >= 0.96f)
             animFather.Play("IdleDuplicate", 0, 0);
@@ -588,13 +584,13 @@ public class PersonajeController : MonoBehaviour
             return false;
     }
 
-    void OnGroundExit(GameObject collision)
+    void OnGroundExit(GameObject Ground)
     {
         TimeSinceLeaveFloor = Time.timeSinceLevelLoad;
         OnGround = false;
         // ActualGround is null until the first landing on floor.
-        if (collision != null)
-            collision.gameObject.tag = "Untagged";
+        if (Ground != null)
+            Ground.tag = "Untagged";
 
         for (int i = 0; i < ExtraColliders.Length; i++)
             ExtraColliders[i].isTrigger = true;
@@ -625,7 +621,7 @@ public class PersonajeController : MonoBehaviour
         // Compressed jump height grows with landing speed: landing at -20 gives |−20 × 0.45| = 9
         // added to JumpForce.y. rbLastVelocity is only written while airborne, so it still holds
         // the fall speed from just before touchdown.
-        CompressedJumpForce = new Vector2(0, Mathf.Abs(rbLastVelocity * 0.45f) + JumpForce.y); ;
+        CompressedJumpForce = new Vector2(0, Mathf.Abs(rbLastVelocity * 0.45f) + JumpForce.y);
 
         // The window is only open for 0.15 s after the GroundDoubleCompression state is reached; a
         // jump pressed in that time goes through InitCompressedJump instead of a normal jump.
@@ -1148,10 +1144,10 @@ public class PersonajeController : MonoBehaviour
         {
             for(int i = 0; i < 5; i++)
             {
-                Animator bi = BloodMarks[i].GetComponent<Animator>();
+                Animator BloodMarkAnim = BloodMarks[i].GetComponent<Animator>();
 
-                bi.enabled = true;
-                bi.SetFloat("Speed", UnityEngine.Random.Range(0.5f, 1f));
+                BloodMarkAnim.enabled = true;
+                BloodMarkAnim.SetFloat("Speed", UnityEngine.Random.Range(0.5f, 1f));
             }
 
             // The five animated marks lose their array slots here and are no longer tracked; slots
