@@ -65,8 +65,7 @@ public class LevelLimitManager : MonoBehaviour
             Vector3 EndPos = new Vector3(ActualLvlInf.CamPosition.x, Personaje.position.y, -10);
             // FollowSpeed is a fixed fraction per physics step, not scaled by time, so the
             // catch-up rate depends on the fixed timestep.
-            Vector3 LerpCosito = Vector3.Lerp(transform.position, EndPos, FollowSpeed);
-            transform.position = LerpCosito;
+            transform.position = Vector3.Lerp(transform.position, EndPos, FollowSpeed);
         }
     }
 
@@ -86,7 +85,7 @@ public class LevelLimitManager : MonoBehaviour
         }
 
         // Converts the two digit characters to a number, so "05" gives 5.
-        Lvl = ((Aux[0] - 48) * 10) + (Aux[1] - 48);
+        Lvl = ((Aux[0] - '0') * 10) + (Aux[1] - '0');
 
         // Only the trigger belonging to the current room counts, so crossing an old room's edge
         // does nothing.
