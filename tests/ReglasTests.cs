@@ -2,7 +2,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules that the jobs rest on, where a fault would not show in the job's own test.</summary>
+/// <summary>The rules that the mechanics rest on, where a fault would not show in the mechanic's own test.</summary>
 public class ReglasTests : Juego
 {
     [Fact]

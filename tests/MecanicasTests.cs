@@ -1,8 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>One test a job of the game, each through the scene and the start's commands.</summary>
-public class TrabajosTests : Juego
+/// <summary>One test for each of the game's mechanics, through the scene and the start's commands.</summary>
+public class MecanicasTests : Juego
 {
     [Fact]
     public void CorreHastaLaVelocidadMaximaYFrenaHastaCero()
